@@ -6,10 +6,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Lanvenia.Forms.Helpers;
 using Lanvenia.Forms.Models;
-using Lanvenia.Forms.Resources;
 using Lanvenia.Forms.Services;
 using Xamarin.Forms;
-using static Lanvenia.Forms.Helpers.Constants;
 using Lanvenia.Forms.Views;
 
 namespace Lanvenia.Forms.ViewModels
