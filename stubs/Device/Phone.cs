@@ -19,8 +19,9 @@ namespace Lanvenia.Device
         private readonly MainThread _mainThread;
         private readonly PlatformServices _services;
         private readonly List<string> _errors = new();
-        private readonly List<(Element Element, bool Enabled, Action<string> Touch)> _targets = new();
+        private readonly List<(bool Enabled, Action<string> Touch)> _targets = new();
         private Dialog _dialog;
+        private App _app;
 
         public Phone()
         {
@@ -37,8 +38,6 @@ namespace Lanvenia.Device
                 _dialog = new Dialog(a.Title, a.Message, new[] { a.Cancel }, answer => a.SetResult(answer == a.Cancel ? null : answer), true));
         }
 
-        public App App { get; private set; }
-
         /// <summary>
         /// Exceptions that reached the main loop, oldest first.
         /// </summary>
@@ -49,16 +48,16 @@ namespace Lanvenia.Device
         /// </summary>
         public void Start() => Run(() =>
         {
-            App = new App();
-            App.PropertyChanged += (sender, e) =>
+            _app = new App();
+            _app.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
-                    App.MainPage.IsPlatformEnabled = true;
+                    _app.MainPage.IsPlatformEnabled = true;
                 }
             };
-            App.ModalPushing += (sender, e) => e.Modal.IsPlatformEnabled = true;
-            App.MainPage.IsPlatformEnabled = true;
+            _app.ModalPushing += (sender, e) => e.Modal.IsPlatformEnabled = true;
+            _app.MainPage.IsPlatformEnabled = true;
         });
 
         /// <summary>
@@ -122,9 +121,9 @@ namespace Lanvenia.Device
             var top = TopPage();
             if (line == "back")
             {
-                if (App.MainPage.Navigation.ModalStack.Count > 0)
+                if (_app.MainPage.Navigation.ModalStack.Count > 0)
                 {
-                    App.MainPage.Navigation.PopModalAsync();
+                    _app.MainPage.Navigation.PopModalAsync();
                 }
                 return;
             }
@@ -146,7 +145,7 @@ namespace Lanvenia.Device
             }
         }
 
-        private Page TopPage() => App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
+        private Page TopPage() => _app.MainPage.Navigation.ModalStack.LastOrDefault() ?? _app.MainPage;
 
         private void Render(StringBuilder screen)
         {
@@ -175,7 +174,7 @@ namespace Lanvenia.Device
             var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (tap?.Count > 0)
             {
-                Add(screen, element, enabled, "Tap: " + Texts(element), _ => tap.ForEach(t => t.SendTapped((View)element)));
+                Add(screen, enabled, "Tap: " + Texts(element), _ => tap.ForEach(t => t.SendTapped((View)element)));
                 return;
             }
             switch (element)
@@ -184,35 +183,35 @@ namespace Lanvenia.Device
                     var text = label.Text ?? label.FormattedText?.ToString();
                     if (!string.IsNullOrEmpty(text))
                     {
-                        Add(screen, element, enabled, "Label: " + text, null);
+                        Add(screen, enabled, "Label: " + text, null);
                     }
                     return;
                 case Entry entry:
                     var shown = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;
-                    Add(screen, element, enabled, $"Entry «{entry.Placeholder}»: {shown}", typed => entry.Text = typed);
+                    Add(screen, enabled, $"Entry «{entry.Placeholder}»: {shown}", typed => entry.Text = typed);
                     return;
                 case Picker picker:
                     var items = string.Join(", ", picker.Items.Select((item, i) => $"{i + 1}) {item}"));
-                    Add(screen, element, enabled, $"Picker «{picker.Title}»: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} [{items}]", typed =>
+                    Add(screen, enabled, $"Picker «{picker.Title}»: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")} [{items}]", typed =>
                         picker.SelectedIndex = int.TryParse(typed, out var i) ? i - 1 : picker.Items.IndexOf(typed));
                     return;
                 case DatePicker date:
-                    Add(screen, element, enabled, "DatePicker: " + date.Date.ToString("yyyy-MM-dd"), typed =>
+                    Add(screen, enabled, "DatePicker: " + date.Date.ToString("yyyy-MM-dd"), typed =>
                         date.Date = DateTime.ParseExact(typed, "yyyy-MM-dd", CultureInfo.InvariantCulture));
                     return;
                 case Switch toggle:
-                    Add(screen, element, enabled, "Switch: " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
+                    Add(screen, enabled, "Switch: " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
                     return;
                 case Button button:
-                    Add(screen, element, enabled, $"Button [{button.Text}]", _ => button.SendClicked());
+                    Add(screen, enabled, $"Button [{button.Text}]", _ => button.SendClicked());
                     return;
                 case Image image when image.Source != null:
-                    Add(screen, element, enabled, "Image: " + Source(image.Source), null);
+                    Add(screen, enabled, "Image: " + Source(image.Source), null);
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                     {
-                        Add(screen, element, enabled, "ActivityIndicator: running", null);
+                        Add(screen, enabled, "ActivityIndicator: running", null);
                     }
                     return;
                 case ListView list:
@@ -223,7 +222,7 @@ namespace Lanvenia.Device
                         var cell = cells[row];
                         var view = (cell as ViewCell)?.View;
                         var taps = view == null ? new List<(View, TapGestureRecognizer)>() : Taps(view).ToList();
-                        Add(screen, cell, enabled, "Row: " + (view == null ? cell.BindingContext?.ToString() : Texts(view)), _ =>
+                        Add(screen, enabled, "Row: " + (view == null ? cell.BindingContext?.ToString() : Texts(view)), _ =>
                         {
                             list.NotifyRowTapped(row, cell);
                             taps.ForEach(t => t.Item2.SendTapped(t.Item1));
@@ -237,9 +236,9 @@ namespace Lanvenia.Device
             }
         }
 
-        private void Add(StringBuilder screen, Element element, bool enabled, string line, Action<string> touch)
+        private void Add(StringBuilder screen, bool enabled, string line, Action<string> touch)
         {
-            _targets.Add((element, enabled, touch));
+            _targets.Add((enabled, touch));
             screen.AppendLine($"{_targets.Count,3} {line}{(enabled || touch == null ? "" : " (disabled)")}");
         }
 

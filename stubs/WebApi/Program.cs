@@ -25,7 +25,8 @@ public record EmailRequest(string Email);
 
 public class Store
 {
-    public Seed Seed { get; } = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+    public Seed Seed { get; } = JsonSerializer.Deserialize<Seed>(
+        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip });
     public HashSet<string> Tokens { get; } = new();
     public List<Dated<MateriaPrima>> MateriasPrimas { get; } = new();
     public List<ProductoTerminado> ProductosTerminados { get; } = new();
