@@ -27,6 +27,7 @@ namespace Lanvenia.Forms.ViewModels
         private string _Codigo;
         private bool _isRunning;
         private bool _isEnabled;
+        private bool _destroyed;
         private DelegateCommand _IngresarCommand;
 
         public List<string> ListaProductos
@@ -100,6 +101,15 @@ namespace Lanvenia.Forms.ViewModels
         }
 
         /// <summary>
+        /// Prism calls this when the page leaves the navigation stack. The poll stops at its next
+        /// tick.
+        /// </summary>
+        public override void Destroy()
+        {
+            _destroyed = true;
+        }
+
+        /// <summary>
         /// Loads the catalogue into ListaP and keeps its names in the same order in ListaProductos.
         /// The picker index then points at the matching Producto.
         /// </summary>
@@ -132,9 +142,8 @@ namespace Lanvenia.Forms.ViewModels
         }
 
         /// <summary>
-        /// Starts a 500 ms poll that never stops, because the callback always returns true. Each
-        /// tick copies the selected product's name, code and image into the bound properties on the
-        /// main thread.
+        /// Starts a 500 ms poll that runs until the page is destroyed. Each tick copies the
+        /// selected product's name, code and image into the bound properties on the main thread.
         /// </summary>
         public async void ActualizarAsync()
         {
@@ -164,7 +173,7 @@ namespace Lanvenia.Forms.ViewModels
                         }
                     });
 
-                    return true; // runs again, or false to stop
+                    return !_destroyed; // runs again, or false to stop
                 });
             }
             );
@@ -191,9 +200,9 @@ namespace Lanvenia.Forms.ViewModels
                 IsRunning = false;
                 return;
             }
-            // Cantidad is an int, so its text is never empty. Only the zero test can reject.
-            // Negative values pass.
-            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad == 0)
+            // Cantidad is an int, so its text is never empty. Only the test for zero or less can
+            // reject.
+            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad <= 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", "Ingresa una cantidad.", "Aceptar");
                 IsEnabled = true;

@@ -161,7 +161,8 @@ namespace Lanvenia.Forms.ViewModels
 
             }
 
-            if (string.IsNullOrEmpty(Unidades.ToString()))
+            // The "Unidades" entry binds Cantidad, which is what is posted.
+            if (Cantidad <= 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", "Ingrese las unidades.", "Aceptar");
 
@@ -171,7 +172,7 @@ namespace Lanvenia.Forms.ViewModels
 
             }
 
-            if (string.IsNullOrEmpty(Presentacion.ToString()))
+            if (Presentacion <= 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", "Ingrese una presentación.", "Aceptar");
 
@@ -181,7 +182,7 @@ namespace Lanvenia.Forms.ViewModels
 
             }
 
-            if (string.IsNullOrEmpty(PrecioUnitario.ToString()))
+            if (PrecioUnitario <= 0)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", "Ingrese un precio unitario.", "Aceptar");
 

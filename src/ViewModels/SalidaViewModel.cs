@@ -288,8 +288,8 @@ namespace Lanvenia.Forms.ViewModels
                 IsRunning = false;
                 return;
             }
-            // A quantity of zero is rejected.
-            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad == 0)
+            // A quantity of zero or less is rejected.
+            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad <= 0)
             {
                 await App.Current.MainPage.DisplayAlert("AtencionⓅ", "Ingrese una cantidad.", "Aceptar");
                 IsEnabled = true;

@@ -251,8 +251,8 @@ namespace Lanvenia.Forms.ViewModels
                 return;
             }
 
-            // A quantity of zero is rejected.
-            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad == 0)
+            // A quantity of zero or less is rejected.
+            if (string.IsNullOrEmpty(Cantidad.ToString()) || Cantidad <= 0)
             {
                 await App.Current.MainPage.DisplayAlert("AtencionⓅ", "Ingrese una cantidad.", "Aceptar");
                 IsEnabled = true;
@@ -262,8 +262,8 @@ namespace Lanvenia.Forms.ViewModels
 
 
             // && binds tighter than ||. 1000 is the marker Retornamosproducto stores when the
-            // percentage prompt is cancelled or left empty. This branch also turns the return
-            // switch off.
+            // percentage prompt is cancelled, left empty or not a number. This branch also turns
+            // the return switch off.
             if (IsRetornoEnable && _porcentaje == 1000 || string.IsNullOrEmpty(_porcentaje.ToString()))
             {
                 await App.Current.MainPage.DisplayAlert("AtencionⓅ", "Si está activo el retorno por favor asigne un porcentaje de perdida.", "Aceptar");
@@ -460,8 +460,10 @@ namespace Lanvenia.Forms.ViewModels
                     return;
 
                 }
-                // The text is parsed with the current culture's number format.
-                _porcentaje = Convert.ToSingle(action);
+                // The text is parsed with the current culture's number format. Text that is not a
+                // number stores the 1000 marker too.
+                float valor;
+                _porcentaje = float.TryParse(action, out valor) ? valor : 1000;
             }
             else
             {

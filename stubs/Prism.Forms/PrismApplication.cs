@@ -74,6 +74,8 @@ namespace Prism
         protected PrismApplicationBase()
         {
             NavigationService = new PageNavigationService(this, null);
+            // A page taken off the modal stack is gone, so its view model is destroyed.
+            ModalPopped += (sender, e) => (e.Modal.BindingContext as IDestructible)?.Destroy();
             RegisterTypes(Container);
             OnInitialized();
         }

@@ -43,13 +43,18 @@ namespace Lanvenia.Forms.Tests
             using var app = AppSession.OpenSection("Materia Prima");
             app.Type("«Codigo»", codigo);
             app.Type("«Nombre»", "Azúcar " + Unique);
-            app.Type("«Unidades»", "10");
-            app.Type("«Presentacion»", "50");
-            app.Type("«Precio»", "2.5");
             app.Tap("[Ingresar]");
             Assert.Contains("** Atención: Seleccione una unidad de medida.", app.Screen);
             app.Do("Aceptar");
             app.Type("Picker", "Kg");
+            // Left blank, each number stays 0 and is asked for in turn.
+            foreach (var (field, value, alert) in new[] { ("«Unidades»", "10", "Ingrese las unidades."), ("«Presentacion»", "50", "Ingrese una presentación."), ("«Precio»", "2.5", "Ingrese un precio unitario.") })
+            {
+                app.Tap("[Ingresar]");
+                Assert.Contains("** Error: " + alert, app.Screen);
+                app.Do("Aceptar");
+                app.Type(field, value);
+            }
             app.Tap("[Ingresar]");
             Assert.Contains("** Ingreso: Registro realizado.", app.Screen);
             app.Do("Aceptar");
@@ -107,6 +112,11 @@ namespace Lanvenia.Forms.Tests
                 Assert.Contains("Image: (stream)", app.Screen);
                 app.Tap("Switch");
                 Assert.Contains("** Atención: Ingrese un % de Perdida.", app.Screen);
+                app.Do("doce");
+                app.Tap("[Ingresar]");
+                Assert.Contains("asigne un porcentaje de perdida.", app.Screen);
+                app.Do("Aceptar");
+                app.Tap("Switch");
                 app.Do("12.5");
                 app.Tap("[Ingresar]");
                 Assert.Contains("** Ingreso: Salida de 2 Paquete de Galletas de avena registrada.", app.Screen);
